@@ -1,0 +1,178 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
+
+namespace Jaldelor.Dependency.Collections
+{
+  /// <summary>
+  /// Mirrors matching, converted source items into Target; every member and event of this wrapper
+  /// passes through to Target.
+  /// </summary>
+  public sealed class CollectionSynchronizer<TSource, TTarget> : IObservableCollection<TTarget>
+  {
+    readonly IObservableEnumerable<TSource> Source;
+    readonly IObservableCollection<TTarget> Target;
+    readonly Func<TSource, Boolean> Predicate;
+    readonly Func<TSource, TTarget> Selector;
+    /// <summary>
+    /// Keys are source items and values their converted targets; only items that passed Predicate
+    /// appear here.
+    /// </summary>
+    readonly IDictionary<TSource, TTarget> TargetToSourceMap;
+
+
+    #region Properties
+
+    #region Count
+
+    public Int32 Count { get { return Target.Count; } }
+
+    #endregion
+
+
+    #region IsReadOnly
+
+    public Boolean IsReadOnly { get { return Target.IsReadOnly; } }
+
+    #endregion
+
+    #endregion
+
+    #region Methods
+
+    #region GetEnumerator
+
+    public IEnumerator<TTarget> GetEnumerator() { return Target.GetEnumerator(); }
+
+    IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
+
+    #endregion
+
+
+    #region Add
+
+    public void Add(TTarget item) { Target.Add(item); }
+
+    #endregion
+
+
+    #region Clear
+
+    public void Clear() { Target.Clear(); }
+
+    #endregion
+
+
+    #region Contains
+
+    public Boolean Contains(TTarget item) { return Target.Contains(item); }
+
+    #endregion
+
+
+    #region CopyTo
+
+    public void CopyTo(TTarget[] array, Int32 arrayIndex) { Target.CopyTo(array, arrayIndex); }
+
+    #endregion
+
+
+    #region Remove
+
+    public Boolean Remove(TTarget item) { return Target.Remove(item); }
+
+    #endregion
+
+    #endregion
+
+
+    #region event CollectionChanged
+
+    public event EventHandler<EventArgs> CollectionChanged
+    {
+      // Handlers attach to Target itself, so the sender they receive is Target, not this wrapper.
+      add { ((INotifyCollectionChanged<TTarget>)Target).CollectionChanged += value; }
+      remove { ((INotifyCollectionChanged<TTarget>)Target).CollectionChanged -= value; }
+    }
+
+
+    event NotifyCollectionChangedEventHandler INotifyCollectionChanged.CollectionChanged
+    {
+      add { ((INotifyCollectionChanged)Target).CollectionChanged += value; }
+      remove { ((INotifyCollectionChanged)Target).CollectionChanged -= value; }
+    }
+
+
+    public event EventHandler<ValueEventArgs<IEnumerable<TTarget>>> CollectionCleared
+    {
+      add { Target.CollectionCleared += value; }
+      remove { Target.CollectionCleared -= value; }
+    }
+
+
+    public event EventHandler<ValueEventArgs<TTarget>> ItemAdded
+    {
+      add { Target.ItemAdded += value; }
+      remove { Target.ItemAdded -= value; }
+    }
+
+
+    public event EventHandler<ValueEventArgs<TTarget>> ItemRemoved
+    {
+      add { Target.ItemRemoved += value; }
+      remove { Target.ItemRemoved -= value; }
+    }
+
+
+    public event PropertyChangedEventHandler PropertyChanged
+    {
+      add { ((INotifyPropertyChanged)Target).PropertyChanged += value; }
+      remove { ((INotifyPropertyChanged)Target).PropertyChanged -= value; }
+    }
+
+    #endregion
+
+    #region Handling
+
+    void OnParentCollectionCleared(Object sender, ValueEventArgs<IEnumerable<TSource>> e)
+    {
+      // Target can also hold items added through Add; equal counts mean every target item came
+      // from the source, so a full clear loses nothing.
+      if(Target.Count == TargetToSourceMap.Count)
+        Target.Clear();
+      else
+        Target.Remove(TargetToSourceMap.Values);
+      // Cleared after Target is updated, because the else branch reads the map's values.
+      TargetToSourceMap.Clear();
+    }
+
+
+    void OnParentItemAdded(Object sender, ValueEventArgs<TSource> e)
+    {
+      // Filtered-out items are never mapped, so their later removal is ignored.
+      if(!Predicate(e.Value))
+        return;
+      var target = Selector(e.Value);
+      // Mapped before Target.Add so ItemAdded listeners see a consistent map; a source item added
+      // twice makes IDictionary.Add throw.
+      TargetToSourceMap.Add(e.Value, target);
+      Target.Add(target);
+    }
+
+
+    void OnParentItemRemoved(Object sender, ValueEventArgs<TSource> e)
+    {
+      TTarget target;
+      // Unmapped items were filtered out or already removed, so nothing is done.
+      if(TargetToSourceMap.TryGetValue(e.Value, out target))
+      {
+        TargetToSourceMap.Remove(e.Value);
+        Target.Remove(target);
+      }
+    }
+
+    #endregion
+  }
+}

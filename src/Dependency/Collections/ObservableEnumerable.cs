@@ -1,0 +1,52 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Diagnostics.Contracts;
+
+namespace Jaldelor.Dependency.Collections
+{
+    /// <summary>
+    /// Exposes only enumeration and change notices of another observable enumerable, hiding its
+    /// other members.
+    /// </summary>
+    internal sealed class ObservableEnumerable<T> : IObservableEnumerable<T>
+    {
+        public ObservableEnumerable(IObservableEnumerable<T> collection)
+        {
+            Contract.Requires<ArgumentNullException>(collection != null);
+
+            Collection = collection;
+        }
+
+        private readonly IObservableEnumerable<T> Collection;
+
+        /// <summary>
+        /// The typed event is reached through a cast, so the wrapped object must also implement the
+        /// typed notice interface.
+        /// </summary>
+        public event EventHandler<EventArgs> CollectionChanged
+        {
+            add { ((INotifyCollectionChanged<T>)Collection).CollectionChanged += value; }
+            remove { ((INotifyCollectionChanged<T>)Collection).CollectionChanged -= value; }
+        }
+
+        /// <summary>
+        /// The standard notice also goes through a cast to the non-generic interface.
+        /// </summary>
+        event NotifyCollectionChangedEventHandler INotifyCollectionChanged.CollectionChanged
+        {
+            add { ((INotifyCollectionChanged)Collection).CollectionChanged += value; }
+            remove { ((INotifyCollectionChanged)Collection).CollectionChanged -= value; }
+        }
+
+        public IEnumerator<T> GetEnumerator()
+        {
+            return Collection.GetEnumerator();
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
+    }
+}
