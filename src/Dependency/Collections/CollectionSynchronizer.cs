@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Diagnostics.Contracts;
 
 namespace Jaldelor.Dependency.Collections
 {
@@ -22,6 +23,37 @@ namespace Jaldelor.Dependency.Collections
     /// </summary>
     readonly IDictionary<TSource, TTarget> TargetToSourceMap;
 
+
+    #region Constructors
+
+    public CollectionSynchronizer(IObservableEnumerable<TSource> source, Func<TSource, Boolean> predicate, Func<TSource, TTarget> selector)
+      : this(source, new ObservableCollection<TTarget>(), predicate, selector)
+    {
+    }
+
+
+    public CollectionSynchronizer(IObservableEnumerable<TSource> source, IObservableCollection<TTarget> target, Func<TSource, Boolean> predicate, Func<TSource, TTarget> selector)
+    {
+      Contract.Requires<ArgumentNullException>(source != null, "source != null");
+      Contract.Requires<ArgumentNullException>(target != null, "target != null");
+      Contract.Requires<ArgumentNullException>(predicate != null, "predicate != null");
+      Contract.Requires<ArgumentNullException>(selector != null, "selector != null");
+
+      Source = source;
+      Target = target;
+      Predicate = predicate;
+      Selector = selector;
+      TargetToSourceMap = new Dictionary<TSource, TTarget>();
+
+      Source.ItemAdded += OnParentItemAdded;
+      Source.ItemRemoved += OnParentItemRemoved;
+      Source.CollectionCleared += OnParentCollectionCleared;
+      // Items already in the source come in by the same path as an added item.
+      foreach(var item in Source)
+        OnParentItemAdded(Source, new ValueEventArgs<TSource>(item));
+    }
+
+    #endregion
 
     #region Properties
 

@@ -39,6 +39,24 @@ namespace Jaldelor.Dependency.Collections
             remove { ((INotifyCollectionChanged)Collection).CollectionChanged -= value; }
         }
 
+        public event EventHandler<ValueEventArgs<IEnumerable<T>>> CollectionCleared
+        {
+            add { Collection.CollectionCleared += value; }
+            remove { Collection.CollectionCleared -= value; }
+        }
+
+        public event EventHandler<ValueEventArgs<T>> ItemAdded
+        {
+            add { Collection.ItemAdded += value; }
+            remove { Collection.ItemAdded -= value; }
+        }
+
+        public event EventHandler<ValueEventArgs<T>> ItemRemoved
+        {
+            add { Collection.ItemRemoved += value; }
+            remove { Collection.ItemRemoved -= value; }
+        }
+
         public IEnumerator<T> GetEnumerator()
         {
             return Collection.GetEnumerator();

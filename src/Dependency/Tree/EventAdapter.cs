@@ -95,7 +95,7 @@ namespace Jaldelor.Dependency.Tree
 			}
 			else if (typeof(INotifyCollectionChanged).IsAssignableFrom(type))
 			{
-				e = FindEvent(type, "CollectionChanged");
+				e = FindEvent(typeof(INotifyCollectionChanged), "CollectionChanged");
 				var sender = Expression.Parameter(typeof(object), "sender");
 				var args = Expression.Parameter(typeof(NotifyCollectionChangedEventArgs), "e");
 				var handlerPointer = Expression.Property(Expression.Constant(new { handler }), "handler");
