@@ -38,6 +38,8 @@ namespace Jaldelor.Tests
 			public int Number { get; set; }
 		}
 
+		private static string Separator = "-";
+
 		private static INotifyValueChanged Tree<T>(Expression<Func<T>> expression)
 		{
 			return DependencyFactory.CreateTree(expression);
@@ -101,11 +103,11 @@ namespace Jaldelor.Tests
 			var second = new Person { Name = "b" };
 			var label = new Label();
 
-			DependencyFactory.Bind(() => label.Text, () => first.Name + second.Name);
-			Assert.Equal("ab", label.Text);
+			DependencyFactory.Bind(() => label.Text, () => first.Name + Separator + second.Name);
+			Assert.Equal("a-b", label.Text);
 			second.Name = "c";
 
-			Assert.Equal("ac", label.Text);
+			Assert.Equal("a-c", label.Text);
 		}
 
 		[Fact]

@@ -90,13 +90,13 @@ namespace Jaldelor.Dependency.Binding
 
 	/// <summary>
 	/// This folds non-property member reads on constants, such as closure fields, into constants.
-	/// Property accesses stay as member accesses, so they are evaluated on each update.
+	/// Property accesses and static fields stay as member accesses, so they are evaluated on each update.
 	/// </summary>
 	internal sealed class SimplifyExpressionVisitor : ExpressionVisitor
 	{
 		protected override Expression VisitMember(MemberExpression node)
 		{
-			if (node.Member.MemberType != MemberTypes.Property && this.Visit(node.Expression).NodeType == ExpressionType.Constant)
+			if (node.Member.MemberType != MemberTypes.Property && node.Expression != null && this.Visit(node.Expression).NodeType == ExpressionType.Constant)
 			{
 				// The member's current value is evaluated immediately by compiling a small lambda,
 				// so later reassignment of that field does not reach this expression.

@@ -188,9 +188,8 @@ namespace Jaldelor.Dependency.Tree
 
             public int GetHashCode(MemberInfo obj)
             {
-                // The hash comes from the object itself, so grouping relies on equal members also
-                // sharing that hash.
-                return obj.GetHashCode();
+                // The hash comes from the name alone, so members that Equals matches share it.
+                return obj.Name.GetHashCode();
             }
         }
 

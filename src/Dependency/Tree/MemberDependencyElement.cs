@@ -59,6 +59,8 @@ namespace Jaldelor.Dependency.Tree
 			THolder holderTarget;
 			if (Holder.TryGetTarget(out holderTarget))
 				EvaluatePropertyValue();
+			else
+				Value = null;
 			GC.KeepAlive(holderTarget);
 		}
 
