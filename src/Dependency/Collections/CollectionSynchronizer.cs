@@ -21,7 +21,7 @@ namespace Jaldelor.Dependency.Collections
     /// Keys are source items and values their converted targets; only items that passed Predicate
     /// appear here.
     /// </summary>
-    readonly IDictionary<TSource, TTarget> TargetToSourceMap;
+    readonly IDictionary<TSource, TTarget> SourceToTargetMap;
 
 
     #region Constructors
@@ -43,7 +43,7 @@ namespace Jaldelor.Dependency.Collections
       Target = target;
       Predicate = predicate;
       Selector = selector;
-      TargetToSourceMap = new Dictionary<TSource, TTarget>();
+      SourceToTargetMap = new Dictionary<TSource, TTarget>();
 
       Source.ItemAdded += OnParentItemAdded;
       Source.ItemRemoved += OnParentItemRemoved;
@@ -172,12 +172,12 @@ namespace Jaldelor.Dependency.Collections
     {
       // Target can also hold items added through Add; equal counts mean every target item came
       // from the source, so a full clear loses nothing.
-      if(Target.Count == TargetToSourceMap.Count)
+      if(Target.Count == SourceToTargetMap.Count)
         Target.Clear();
       else
-        Target.Remove(TargetToSourceMap.Values);
+        Target.Remove(SourceToTargetMap.Values);
       // Cleared after Target is updated, because the else branch reads the map's values.
-      TargetToSourceMap.Clear();
+      SourceToTargetMap.Clear();
     }
 
 
@@ -189,7 +189,7 @@ namespace Jaldelor.Dependency.Collections
       var target = Selector(e.Value);
       // Mapped before Target.Add so ItemAdded listeners see a consistent map; a source item added
       // twice makes IDictionary.Add throw.
-      TargetToSourceMap.Add(e.Value, target);
+      SourceToTargetMap.Add(e.Value, target);
       Target.Add(target);
     }
 
@@ -198,9 +198,9 @@ namespace Jaldelor.Dependency.Collections
     {
       TTarget target;
       // Unmapped items were filtered out or already removed, so nothing is done.
-      if(TargetToSourceMap.TryGetValue(e.Value, out target))
+      if(SourceToTargetMap.TryGetValue(e.Value, out target))
       {
-        TargetToSourceMap.Remove(e.Value);
+        SourceToTargetMap.Remove(e.Value);
         Target.Remove(target);
       }
     }

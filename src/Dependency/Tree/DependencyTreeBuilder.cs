@@ -42,12 +42,12 @@ namespace Jaldelor.Dependency.Tree
             Func<object, MemberInfo, IEnumerable<Stack<MemberInfo>>, IDependencyTreeElement<object>> constantBuilder = BuildConstantBranch;
             var elements = from root in TreeRoots.Keys
                            from branch in Merge(TreeRoots[root])
-                           select Invoke<INotifyValueChanged>(InvokeAsGeneric(constantBuilder.Method, root.GetType()), null, root, branch.Key, branch);
+                           select Invoke<INotifyValueChanged>(MakeGenericMethod(constantBuilder.Method, root.GetType()), null, root, branch.Key, branch);
 
             return new DependencyTree(elements.ToArray());
         }
 
-        private static MethodInfo InvokeAsGeneric(MethodInfo method, params Type[] typeArguments)
+        private static MethodInfo MakeGenericMethod(MethodInfo method, params Type[] typeArguments)
         {
             if (!method.IsGenericMethodDefinition)
             {
@@ -157,7 +157,7 @@ namespace Jaldelor.Dependency.Tree
                     throw new InvalidOperationException();
             }
 
-            return Invoke<IDependencyTreeElement<THolder>>(InvokeAsGeneric(elementBuilder.Method, typeof(THolder), valueType), null, member, branches);
+            return Invoke<IDependencyTreeElement<THolder>>(MakeGenericMethod(elementBuilder.Method, typeof(THolder), valueType), null, member, branches);
         }
 
         private static IDependencyTreeElement<THolder> BuildElementTree<THolder, TValue>(MemberInfo member, IEnumerable<Stack<MemberInfo>> branches)
