@@ -175,8 +175,7 @@ namespace Jaldelor
 			// The predicate is compiled once here. The identity projection means the result holds
 			// the same element instances as the source.
 			var synchronizer = new CollectionSynchronizer<TSource, TSource>(source, predicate.Compile(), element => element);
-			var result = new ObservableEnumerable<TSource>(synchronizer);
-			return result;
+			return new ObservableEnumerable<TSource>(synchronizer);
 		}
 
 		/// <summary>
@@ -193,8 +192,7 @@ namespace Jaldelor
 			// A pass-all filter with an identity projection gives a live view that mirrors every
 			// element of source.
 			var synchronizer = new CollectionSynchronizer<TSource, TSource>(source, element => true, element => element);
-			var result = new ObservableEnumerable<TSource>(synchronizer);
-			return result;
+			return new ObservableEnumerable<TSource>(synchronizer);
 		}
 
 		/// <summary>
@@ -213,8 +211,7 @@ namespace Jaldelor
 
 			// The selector is compiled once, and every element passes the filter.
 			var synchronizer = new CollectionSynchronizer<TSource, TResult>(source, element => true, selector.Compile());
-			var result = new ObservableEnumerable<TResult>(synchronizer);
-			return result;
+			return new ObservableEnumerable<TResult>(synchronizer);
 		}
 
 		/// <summary>
@@ -234,8 +231,7 @@ namespace Jaldelor
 			// collection that is wrapped below.
 			var synchronizer = new CollectionSynchronizer<TSource, TSource>(first, element => true, element => element);
 			synchronizer = new CollectionSynchronizer<TSource, TSource>(second, synchronizer, element => true, element => element);
-			var result = new ObservableEnumerable<TSource>(synchronizer);
-			return result;
+			return new ObservableEnumerable<TSource>(synchronizer);
 		}
 
 		/// <summary>
@@ -375,8 +371,7 @@ namespace Jaldelor
 			// The target type is only known at run time, so the private overload is closed by
 			// reflection over the actual type of handler.Target rather than its static type.
 			var makeWeak = MakeWeakGenericDefinition.MakeGenericMethod(handler.Target.GetType(), typeof(TEventArgs));
-			var result = (EventHandler<TEventArgs>)makeWeak.Invoke(null, new object[] { handler, unregisterHandler });
-			return result;
+			return (EventHandler<TEventArgs>)makeWeak.Invoke(null, new object[] { handler, unregisterHandler });
 		}
 
 		[DebuggerHidden]

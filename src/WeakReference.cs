@@ -52,8 +52,7 @@ namespace Jaldelor
 		{
 			Contract.Requires<InvalidOperationException>(reference != null);
 
-			var target = reference.Target;
-			return target;
+			return reference.Target;
 		}
 
 		public static bool operator ==(WeakReference<TTarget> lhs, WeakReference<TTarget> rhs)

@@ -29,8 +29,7 @@ namespace Jaldelor.Dependency
             // Visiting fills the builder with member chains before the tree is built.
             visitor.Visit(expression);
 
-            var tree = builder.Build();
-            return tree;
+            return builder.Build();
         }
 
         /// <summary>
@@ -58,7 +57,7 @@ namespace Jaldelor.Dependency
 
             // With defaulting on, the source is wrapped so that a throw while reading gives the
             // type's default instead.
-            var binding = new ExpressionBinding<TMember, TSource>(target, defaulting ? CreateDefaultExpression(source) : source);
+            new ExpressionBinding<TMember, TSource>(target, defaulting ? CreateDefaultExpression(source) : source);
         }
 
         private static Expression<Func<TMember>> CreateDefaultExpression<TMember>(Expression<Func<TMember>> source)

@@ -62,8 +62,7 @@ namespace Jaldelor.Dependency.Binding
 				throw new InvalidOperationException("Binding target owner should be constant or read-only field.");
 			}
 
-			var value = ((ConstantExpression)memberExpression.Expression).Value;
-			return value;
+			return ((ConstantExpression)memberExpression.Expression).Value;
 		}
 
 		[DebuggerNonUserCode]

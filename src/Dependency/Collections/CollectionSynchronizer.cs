@@ -125,8 +125,8 @@ namespace Jaldelor.Dependency.Collections
     public event EventHandler<EventArgs> CollectionChanged
     {
       // Handlers attach to Target itself, so the sender they receive is Target, not this wrapper.
-      add { ((INotifyCollectionChanged<TTarget>)Target).CollectionChanged += value; }
-      remove { ((INotifyCollectionChanged<TTarget>)Target).CollectionChanged -= value; }
+      add { Target.CollectionChanged += value; }
+      remove { Target.CollectionChanged -= value; }
     }
 
 
@@ -160,8 +160,8 @@ namespace Jaldelor.Dependency.Collections
 
     public event PropertyChangedEventHandler PropertyChanged
     {
-      add { ((INotifyPropertyChanged)Target).PropertyChanged += value; }
-      remove { ((INotifyPropertyChanged)Target).PropertyChanged -= value; }
+      add { Target.PropertyChanged += value; }
+      remove { Target.PropertyChanged -= value; }
     }
 
     #endregion

@@ -21,17 +21,16 @@ namespace Jaldelor.Dependency.Collections
         private readonly IObservableEnumerable<T> Collection;
 
         /// <summary>
-        /// The typed event is reached through a cast, so the wrapped object must also implement the
-        /// typed notice interface.
+        /// The typed event passes straight through to the wrapped enumerable.
         /// </summary>
         public event EventHandler<EventArgs> CollectionChanged
         {
-            add { ((INotifyCollectionChanged<T>)Collection).CollectionChanged += value; }
-            remove { ((INotifyCollectionChanged<T>)Collection).CollectionChanged -= value; }
+            add { Collection.CollectionChanged += value; }
+            remove { Collection.CollectionChanged -= value; }
         }
 
         /// <summary>
-        /// The standard notice also goes through a cast to the non-generic interface.
+        /// The standard notice, hidden by the typed one, is reached through a cast to its interface.
         /// </summary>
         event NotifyCollectionChangedEventHandler INotifyCollectionChanged.CollectionChanged
         {

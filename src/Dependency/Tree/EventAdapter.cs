@@ -83,7 +83,7 @@ namespace Jaldelor.Dependency.Tree
 			var type = member.ReflectedType;
 			var e = FindEvent(type, member.Name + "Changed", BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance);
 
-			var lambda = (LambdaExpression)null;
+			LambdaExpression lambda = null;
 			if (e != null)
 			{
 				var sender = Expression.Parameter(typeof(object), "sender");
